@@ -85,12 +85,12 @@ namespace IchigoLauncher.Properties
                         dispModeList.Add(new DispMode { Width = displayMode.Width, Height = displayMode.Height, Aspect = aspect });
                     }
 
-                    // Count is never negative, so this always leaves after the first output, and
-                    // the check below after the first adapter.
-                    if (dispModeList.Count >= 0)
+                    // Leaves at the first output that has a usable mode, and the check below
+                    // at its adapter.
+                    if (dispModeList.Count > 0)
                         break;
                 }
-                if (dispModeList.Count >= 0)
+                if (dispModeList.Count > 0)
                     break;
             }
             dispModeList.Sort((a, b) =>
@@ -417,9 +417,8 @@ namespace IchigoLauncher.Properties
             var data = new OutputData();
             
             data.Vsync = IsUseVsync;
-            // Aniso is always written as 0 and Load reads 0 as on, so the anisotropy choice is not
-            // kept between runs.
-            data.Aniso = 0;
+            // Aniso is stored inverted: 0 means on.
+            data.Aniso = (IsUseAniso ? 0 : 1);
             data.Dof = (IsUseDof ? 1 : 0);
             // Rubi is stored inverted: 0 means on.
             data.Rubi = (IsUseRubi ? 0 : 1);
