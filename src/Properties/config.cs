@@ -57,9 +57,11 @@ namespace IchigoLauncher.Properties
             List<DispMode> dispModeList = new List<DispMode>();
 
             var factory = new Factory1();
-            foreach (var adapter in factory.Adapters)
+            var adapters = factory.Adapters;
+            foreach (var adapter in adapters)
             {
-                foreach (var output in adapter.Outputs)
+                var outputs = adapter.Outputs;
+                foreach (var output in outputs)
                 {
                     // Only modes for the R8G8B8A8_UNorm format are listed; the flags also include
                     // interlaced and scaled modes, which the filters below drop again.
@@ -90,9 +92,15 @@ namespace IchigoLauncher.Properties
                     if (dispModeList.Count > 0)
                         break;
                 }
+                // Each Outputs and Adapters call gives new COM objects, released here.
+                foreach (var output in outputs)
+                    output.Dispose();
                 if (dispModeList.Count > 0)
                     break;
             }
+            foreach (var adapter in adapters)
+                adapter.Dispose();
+            factory.Dispose();
             dispModeList.Sort((a, b) =>
             {
                 // The difference is scaled before truncating to int so that aspect gaps under 1
