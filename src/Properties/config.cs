@@ -149,7 +149,7 @@ namespace IchigoLauncher.Properties
         /// </summary>
         public ConfigViewModel()
         {
-            if (!CreateResolutionList(5, 16.0f / 9, TargetWidth, TargetHeight))
+            if (!CreateResolutionList(MaxResolutionNum, 16.0f / 9, TargetWidth, TargetHeight))
             {
                 Exit();
                 return;
