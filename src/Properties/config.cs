@@ -458,8 +458,7 @@ namespace IchigoLauncher.Properties
 
             try
             {
-                string filePath = savePath;
-                string jsonString = File.ReadAllText(filePath);
+                string jsonString = File.ReadAllText(savePath);
 
                 var input = JsonSerializer.Deserialize<OutputData>(jsonString);
                 IsUseVsync = input.Vsync;
