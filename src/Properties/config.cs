@@ -92,7 +92,8 @@ namespace IchigoLauncher.Properties
                     if (dispModeList.Count > 0)
                         break;
                 }
-                // Each Outputs and Adapters call gives new COM objects, released here.
+                // Each Outputs and Adapters call gives new COM objects; each array is released
+                // after its loop.
                 foreach (var output in outputs)
                     output.Dispose();
                 if (dispModeList.Count > 0)
